@@ -278,12 +278,12 @@ namespace WELVIMEX
                         string intervalType = json["IntervallDatum"]?.ToString();
                         string name = json["Name"]?.ToString();
 
-                        // A single file with a non-numeric Intervall shows the message and ends
-                        // the whole scan, so the files after it get no notifications.
+                        // A file with a non-numeric Intervall shows the message and is skipped;
+                        // the scan goes on with the next file.
                         if (!int.TryParse(interval, out int ValInterval))
                         {
                             MessageBox.Show("Ungültiges Intervall!");
-                            return;
+                            continue;
                         }
 
                         // The date must be exactly in "dd.MM.yyyy" form. The success flag is not
