@@ -151,12 +151,13 @@ namespace WELVIMEX
                     File.WriteAllText(file, json);
                 }
                 //FEHLER erkennen
-                catch (Exception)
+                catch (Exception ex)
                 {
+                    err.Text = "Speichern fehlgeschlagen: " + ex.Message;
+                    return;
                 }
 
-                // The list is reloaded even when the write failed, since the catch swallows every
-                // exception.
+                // The list is reloaded only once the file is written.
                 Main.SeitenManager.MainSeite?.LadeDateien();
             }
             else

@@ -110,12 +110,13 @@ namespace WELVIMEX
                     File.WriteAllText(file, json);
                 }
                 //FEHLER erkennen
-                catch (Exception)
+                catch (Exception ex)
                 {
+                    err.Text = "Speichern fehlgeschlagen: " + ex.Message;
+                    return;
                 }
 
-                // The list entry is added even if writing failed, because the catch swallows every
-                // exception.
+                // The list entry is added only once the file is written.
                 Main.SeitenManager.MainSeite?.ErinnerungHinzufügen(name, user.ToString());
             }
             else

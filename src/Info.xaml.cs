@@ -96,7 +96,7 @@ namespace WELVIMEX
             string intervalldbox = IntavallDatumBox.Text;
             string intervallbox = IntervallBox.Text;
             string[] checkIntervall = (intervalldbox.Split(' '));
-            // An empty unit leaves only two words and this index throws.
+            // An empty unit gives an empty third word, which matches no unit below.
             string intervall = checkIntervall[2];
 
             if (!int.TryParse(intervallbox, out int intervallValue))
@@ -106,14 +106,18 @@ namespace WELVIMEX
             }
 
 
-             // The result is ignored; a date not in dd.MM.yyyy leaves newDate at DateTime.MinValue
-             // and the new date is counted from there.
-             DateTime.TryParseExact(
+             // The forms store the date as typed, so a date not in dd.MM.yyyy is read as they
+             // accepted it, in the current culture.
+             if (!DateTime.TryParseExact(
                 datum,
                 "dd.MM.yyyy",
                 CultureInfo.InvariantCulture,
                 DateTimeStyles.None,
-                out DateTime newDate);
+                out DateTime newDate) && !DateTime.TryParse(datum, out newDate))
+            {
+                MessageBox.Show("Falsches Datum bitte: dd.mm.jjjj");
+                return;
+            }
 
 
 
@@ -122,25 +126,24 @@ namespace WELVIMEX
             {
                 DateTime aktuallesDatum = newDate.AddYears(intervallValue);
 
-                // The date part comes from the current culture's ToString, so the stored format
-                // may differ from the dd.MM.yyyy expected on the next confirm.
-                DatumBox.Text = aktuallesDatum.ToString().Split(' ')[0];
+                // The new date is stored as dd.MM.yyyy whatever the current culture.
+                DatumBox.Text = aktuallesDatum.ToString("dd.MM.yyyy", CultureInfo.InvariantCulture);
 
-                data["Datum"] = aktuallesDatum.ToString()!.Split(' ')[0];
+                data["Datum"] = aktuallesDatum.ToString("dd.MM.yyyy", CultureInfo.InvariantCulture);
             }
             if (intervall == "Monat")
             {
                 DateTime aktuallesDatum = newDate.AddMonths(intervallValue);
-                DatumBox.Text = aktuallesDatum.ToString().Split(' ')[0];
+                DatumBox.Text = aktuallesDatum.ToString("dd.MM.yyyy", CultureInfo.InvariantCulture);
 
-                data["Datum"] = aktuallesDatum.ToString()!.Split(' ')[0];
+                data["Datum"] = aktuallesDatum.ToString("dd.MM.yyyy", CultureInfo.InvariantCulture);
             }
             if (intervall == "Tag")
             {
                 DateTime aktuallesDatum = newDate.AddDays(intervallValue);
-                DatumBox.Text = aktuallesDatum.ToString().Split(' ')[0];
+                DatumBox.Text = aktuallesDatum.ToString("dd.MM.yyyy", CultureInfo.InvariantCulture);
 
-                data["Datum"] = aktuallesDatum.ToString()!.Split(' ')[0];
+                data["Datum"] = aktuallesDatum.ToString("dd.MM.yyyy", CultureInfo.InvariantCulture);
             }
             var json = JsonConvert.SerializeObject(data);
             File.WriteAllText(file, json);

@@ -44,8 +44,8 @@ namespace WELVIMEX
                         if (name != null && passwortHash != null)
                         {
 
-                            // name2 is null for a file without "Name" and ToLower then throws.
-                            if (name2.ToLower() == name.ToLower() && passwort2 == passwortHash)
+                            // A file without "Name" gives null here and never matches.
+                            if (name2?.ToLower() == name.ToLower() && passwort2 == passwortHash)
                             {
                                 json["Login"] = true;
                                 string datei = Path.Combine(Root, username + ".json");

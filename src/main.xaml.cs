@@ -63,7 +63,7 @@ namespace WELVIMEX
                         string login = json["Login"]?.ToString();
                         // Every user file is scanned without stopping, so if several are marked
                         // Login true, the last one enumerated wins. If none is, ID stays "".
-                        if (login.ToLower() == "true")
+                        if (login?.ToLower() == "true")
                         {
                             ID = Namen;
                         }
@@ -221,7 +221,7 @@ namespace WELVIMEX
                         JObject json = JObject.Parse(jsonText);
                         string login = json["Login"]?.ToString();
 
-                        if (login.ToLower() == "true")
+                        if (login?.ToLower() == "true")
                         {
                             // Only the Login flag is changed; the rest of the user JSON is written
                             // back unchanged.
@@ -286,9 +286,12 @@ namespace WELVIMEX
                             continue;
                         }
 
-                        // The date must be exactly in "dd.MM.yyyy" form. The success flag is not
-                        // checked, so the code goes on with whatever value specificDate holds.
-                        DateTime.TryParseExact(date, "dd.MM.yyyy", CultureInfo.InvariantCulture, DateTimeStyles.None, out var specificDate);
+                        // The date is read as "dd.MM.yyyy", else in the current culture as the forms
+                        // accept it. A date neither reads leaves specificDate at DateTime.MinValue.
+                        if (!DateTime.TryParseExact(date, "dd.MM.yyyy", CultureInfo.InvariantCulture, DateTimeStyles.None, out var specificDate))
+                        {
+                            DateTime.TryParse(date, out specificDate);
+                        }
                         DateTime date1 = DateTime.Today;
 
                         DateTime endDate;
@@ -387,7 +390,7 @@ namespace WELVIMEX
                         string jsonText = File.ReadAllText(userDatei);
                         JObject json = JObject.Parse(jsonText);
                         string login = json["Login"]?.ToString();
-                        if (login.ToLower() == "true")
+                        if (login?.ToLower() == "true")
                         {
                             // The ID is captured before the file is deleted, because the reminder
                             // loop below needs it to find this user's files.

@@ -90,7 +90,7 @@ namespace WELVIMEX
                         JObject json = JObject.Parse(jsonText);
                         string login = json["Login"]?.ToString();
 
-                        if (login.ToLower() == "true")
+                        if (login?.ToLower() == "true")
                         {
                             // A new Main is created on every call, which reloads the sidebar and
                             // raises the reminder toasts again. The loop stops at the first user
