@@ -166,7 +166,7 @@ namespace WELVIMEX
             };
 
             // Event-Handler für den Button hinzufügen
-            button.Click += new RoutedEventHandler(Button_Click);
+            button.Click += new RoutedEventHandler(Erinnerung_Click);
 
             // Button zur Sidebar hinzufügen
             Sidebar.Items.Add(button);
@@ -182,7 +182,7 @@ namespace WELVIMEX
 
         }
 
-        private void Button_Click(object sender, RoutedEventArgs e)
+        private void Erinnerung_Click(object sender, RoutedEventArgs e)
         {
             // Identifizieren, welcher Button geklickt wurde
             var button = sender as Button;
@@ -194,12 +194,12 @@ namespace WELVIMEX
             MainPage.Navigate(new Info(ID));
         }
 
-        private void Button_Click_1(object sender, RoutedEventArgs e)
+        private void NeueErinnerung_Click(object sender, RoutedEventArgs e)
         {
             MainPage.Navigate(new ErinnerungErstellen());
         }
 
-        private void Button_Click_2(object sender, RoutedEventArgs e)
+        private void Abmelden_Click(object sender, RoutedEventArgs e)
         {
             // Holt den sicheren Dokumenten-Ordner (wie bei C:\Users\Admin\Documents\HubSafe)
             string dokumenteOrdner = Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments);
@@ -367,7 +367,7 @@ namespace WELVIMEX
                 }
             }
         }
-        private void Button_Click_3(object sender, RoutedEventArgs e)
+        private void KontoLöschen_Click(object sender, RoutedEventArgs e)
         {
             // Holt den sicheren Dokumenten-Ordner (wie bei C:\Users\Admin\Documents\HubSafe)
             string dokumenteOrdner = Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments);
