@@ -21,7 +21,7 @@ namespace WELVIMEX
         /// Marks every account with matching name (case-insensitive) and password hash as logged in
         /// and starts the main window for each match.
         /// </summary>
-        private void Einlogen1_Click(object sender, RoutedEventArgs e)
+        private void Einloggen_Click(object sender, RoutedEventArgs e)
         {
             var Root = Path.Combine(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments), "HubSafe"), "User");
             string name = BenutzerBox.Text;
@@ -30,25 +30,25 @@ namespace WELVIMEX
             string passwortHash = BitConverter.ToString(SHA256.Create().ComputeHash(Encoding.UTF8.GetBytes(passwort))).Replace("-", "").ToLower();
             if (Directory.Exists(Root))
             {
-                var file = Directory.GetFiles(Root, "*.json");
+                var userDateien = Directory.GetFiles(Root, "*.json");
 
-                foreach (var map in file)
+                foreach (var userDatei in userDateien)
                 {
-                    var username = Path.GetFileName(map).Split('.')[0];
-                    if (File.Exists(map))
+                    var userId = Path.GetFileName(userDatei).Split('.')[0];
+                    if (File.Exists(userDatei))
                     {
-                        var json = Newtonsoft.Json.Linq.JObject.Parse(File.ReadAllText(map));
-                        string? name2 = json["Name"]?.ToString();
-                        string? passwort2 = json["Passwort"]?.ToString();
+                        var json = Newtonsoft.Json.Linq.JObject.Parse(File.ReadAllText(userDatei));
+                        string? nameWert = json["Name"]?.ToString();
+                        string? passwortWert = json["Passwort"]?.ToString();
 
                         if (name != null && passwortHash != null)
                         {
 
                             // A file without "Name" gives null here and never matches.
-                            if (name2?.ToLower() == name.ToLower() && passwort2 == passwortHash)
+                            if (nameWert?.ToLower() == name.ToLower() && passwortWert == passwortHash)
                             {
                                 json["Login"] = true;
-                                string datei = Path.Combine(Root, username + ".json");
+                                string datei = Path.Combine(Root, userId + ".json");
 
 
 
@@ -77,30 +77,29 @@ namespace WELVIMEX
             string passwort = PasswortBox.Text;
             string passwortHash = BitConverter.ToString(SHA256.Create().ComputeHash(Encoding.UTF8.GetBytes(passwort))).Replace("-", "").ToLower();
             var rand = new Random();
-            int Rand1 = rand.Next(100000000, 1000000000);
-            bool abfrage = false;
+            int zufallsZahl = rand.Next(100000000, 1000000000);
+            bool vorhanden = false;
             if (Directory.Exists(Root))
             {
-                var file = Directory.GetFiles(Root, "*.json");
+                var userDateien = Directory.GetFiles(Root, "*.json");
 
 
 
-                foreach (var map in file)
+                foreach (var userDatei in userDateien)
                 {
-                    var username = Path.GetFileName(map).Split('.')[0];
-                    if (File.Exists(map))
+                    if (File.Exists(userDatei))
                     {
-                        var json = Newtonsoft.Json.Linq.JObject.Parse(File.ReadAllText(map));
-                        string? name2 = json["Name"]?.ToString();
-                        string? passwort2 = json["Passwort"]?.ToString();
+                        var json = Newtonsoft.Json.Linq.JObject.Parse(File.ReadAllText(userDatei));
+                        string? nameWert = json["Name"]?.ToString();
+                        string? passwortWert = json["Passwort"]?.ToString();
 
                         if (name != null && passwort != null)
                         {
 
                             // Unlike login, this comparison is case-sensitive.
-                            if (name2 == name && passwort2 == passwortHash)
+                            if (nameWert == name && passwortWert == passwortHash)
                             {
-                                abfrage = true;
+                                vorhanden = true;
 
                             }
                         }
@@ -108,7 +107,7 @@ namespace WELVIMEX
                 }
             }
 
-            if (name != null && passwort != null && !abfrage)
+            if (name != null && passwort != null && !vorhanden)
             {
                 if (!Directory.Exists(Root))
                 {
@@ -125,7 +124,7 @@ namespace WELVIMEX
                 };
                 // Accounts are stored under a random nine-digit file name; Login reads the user
                 // key from this file name.
-                string datei = Path.Combine(Root, Rand1 + ".json");
+                string datei = Path.Combine(Root, zufallsZahl + ".json");
 
 
 
@@ -133,7 +132,7 @@ namespace WELVIMEX
 
 
                 // A new account is logged in immediately.
-                string json = Newtonsoft.Json.JsonConvert.SerializeObject(data);
+                string json = JsonConvert.SerializeObject(data);
 
                 File.WriteAllText(datei, json);
                 if (Window.GetWindow(this) is MainWindow mainWindow)
