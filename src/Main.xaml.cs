@@ -10,7 +10,6 @@ using System.Windows.Input;
 using System.Windows.Media;
 using Windows.UI.Notifications;
 using Windows.UI.Text;
-using static WELVIMEX.Main;
 
 namespace WELVIMEX
 {
@@ -85,8 +84,8 @@ namespace WELVIMEX
                     string Namen = Path.GetFileName(erinnerungDatei).Split('.')[0];
                     // Reminder files are named "<userID>_<rest>.json". The part before the first
                     // underscore selects the owner, compared ignoring case.
-                    string[] GetID = Namen.Split('_');
-                    if (GetID[0].ToString().ToLower() == ID.ToString().ToLower())
+                    string[] idTeile = Namen.Split('_');
+                    if (idTeile[0].ToLower() == ID.ToLower())
                     {
                         if (File.Exists(erinnerungDatei))
                         {
@@ -188,7 +187,7 @@ namespace WELVIMEX
             var button = sender as Button;
             // This strips the two-character prefix added in ErinnerungHinzufügen, so "idanna_3"
             // becomes "anna_3".
-            string ID = (button.Name?.ToString() ?? "kein Name").Substring(2);
+            string ID = (button.Name ?? "kein Name").Substring(2);
 
 
             MainPage.Navigate(new Info(ID));
@@ -228,11 +227,11 @@ namespace WELVIMEX
                             json["Login"] = false;
 
                             // Pfad der Benutzerdatei
-                            string Path = System.IO.Path.Combine(userOrdner, Namen + ".json");
+                            string userPfad = Path.Combine(userOrdner, Namen + ".json");
 
                             // Die geänderte Datei speichern
-                            string name = JsonConvert.SerializeObject(json);
-                            File.WriteAllText(Path, name);
+                            string jsonveraendern = JsonConvert.SerializeObject(json);
+                            File.WriteAllText(userPfad, jsonveraendern);
 
                             // GetWindow returns null if the page is not hosted in a window, and
                             // the cast fails for any window type other than MainWindow. In either
@@ -292,7 +291,7 @@ namespace WELVIMEX
                         {
                             DateTime.TryParse(date, out specificDate);
                         }
-                        DateTime date1 = DateTime.Today;
+                        DateTime heute = DateTime.Today;
 
                         DateTime endDate;
                         // The interval is added once to the stored date. Any IntervallDatum other
@@ -314,7 +313,7 @@ namespace WELVIMEX
                             endDate = specificDate;
                         }
                         // Both values are midnight dates, so this equality means "due today".
-                        if (date1 == endDate)
+                        if (heute == endDate)
                         {
                             var toastContent = new ToastContentBuilder()
                             .AddText("Erinnerung")
@@ -326,7 +325,7 @@ namespace WELVIMEX
                             ToastNotificationManagerCompat.CreateToastNotifier().Show(toast);
                         }
 
-                        TimeSpan difference = endDate - date1;
+                        TimeSpan difference = endDate - heute;
                         // Because both sides are at midnight, TotalDays is a whole number, and
                         // this range covers due dates 1 to 14 days ahead. For example, a due date
                         // 3 days away gives 3.0, which is shown as "3".
@@ -334,14 +333,14 @@ namespace WELVIMEX
                         {
                             int Days = (int)Math.Ceiling(difference.TotalDays);
 
-                            var toastContent2 = new ToastContentBuilder()
+                            var toastContent = new ToastContentBuilder()
                             .AddText("Erinnerung" )
-                            .AddText($"Deine Erinnerung {name} ist in {Days.ToString()} Tage/n")
+                            .AddText($"Deine Erinnerung {name} ist in {Days} Tage/n")
                             .SetToastDuration(ToastDuration.Short)
                             .GetToastContent();
 
-                            var toast2 = new ToastNotification(toastContent2.GetXml());
-                            ToastNotificationManagerCompat.CreateToastNotifier().Show(toast2);
+                            var toast = new ToastNotification(toastContent.GetXml());
+                            ToastNotificationManagerCompat.CreateToastNotifier().Show(toast);
 
                         }
                         // Only past due dates reach here. Today is excluded because a difference
@@ -351,16 +350,16 @@ namespace WELVIMEX
                             int Days = (int)Math.Ceiling(difference.TotalDays);
                             // Days is negative here, so dropping the first character removes the
                             // minus sign. For example, -5 becomes "5".
-                            string Str = Days.ToString().Substring(1);
+                            string tage = Days.ToString().Substring(1);
 
-                            var toastContent3 = new ToastContentBuilder()
+                            var toastContent = new ToastContentBuilder()
                             .AddText("Erinnerung")
-                            .AddText($"Deine Erinnerung {name} ist seit {Str} Tag/en vorbei!")
+                            .AddText($"Deine Erinnerung {name} ist seit {tage} Tag/en vorbei!")
                             .SetToastDuration(ToastDuration.Short)
                             .GetToastContent();
 
-                            var toast3 = new ToastNotification(toastContent3.GetXml());
-                            ToastNotificationManagerCompat.CreateToastNotifier().Show(toast3);
+                            var toast = new ToastNotification(toastContent.GetXml());
+                            ToastNotificationManagerCompat.CreateToastNotifier().Show(toast);
 
                         }
                     }
@@ -417,8 +416,8 @@ namespace WELVIMEX
                 foreach (string erinnerungDatei in erinnerungDateien)
                 {
                     string Namen = Path.GetFileName(erinnerungDatei).Split('.')[0];
-                    string[] GetID = Namen.Split('_');
-                    if (GetID[0].ToString().ToLower() == ID.ToString().ToLower())
+                    string[] idTeile = Namen.Split('_');
+                    if (idTeile[0].ToLower() == ID.ToLower())
                     {
                         if (File.Exists(erinnerungDatei))
                         {
