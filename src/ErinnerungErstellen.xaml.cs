@@ -31,22 +31,22 @@ namespace WELVIMEX
             // The reminder file is named after the logged-in user plus a nine-digit random number,
             // e.g. "1234_567890123"; collisions are not checked.
             var rand = new Random();
-            int Rand1 = rand.Next(100000000, 1000000000);
+            int zufallsZahl = rand.Next(100000000, 1000000000);
             string? user = "";
-            var Root2 = Path.Combine(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments), "HubSafe"), "User");
+            var Root = Path.Combine(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments), "HubSafe"), "User");
 
-            if (Directory.Exists(Root2))
+            if (Directory.Exists(Root))
             {
-                var file = Directory.GetFiles(Root2, "*.json");
+                var userDateien = Directory.GetFiles(Root, "*.json");
 
 
 
-                foreach (var map in file)
+                foreach (var userDatei in userDateien)
                 {
-                    var username = Path.GetFileName(map).Split('.')[0];
-                    if (File.Exists(map))
+                    var userId = Path.GetFileName(userDatei).Split('.')[0];
+                    if (File.Exists(userDatei))
                     {
-                        var json = Newtonsoft.Json.Linq.JObject.Parse(File.ReadAllText(map));
+                        var json = Newtonsoft.Json.Linq.JObject.Parse(File.ReadAllText(userDatei));
                         string? login = json["Login"]?.ToString();
                         // Every account with Login true overwrites user, so the last such file in
                         // enumeration order wins.
@@ -54,7 +54,7 @@ namespace WELVIMEX
                         {
                             // With no logged-in account user stays empty and the file is saved
                             // under the name ".json".
-                            user = username + "_" + Rand1;
+                            user = userId + "_" + zufallsZahl;
                         }
                     }
                 }
@@ -91,13 +91,13 @@ namespace WELVIMEX
 
                 try
                 {
-                    Root2 = Path.Combine(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments), "HubSafe"), "Erinnerung");
-                    if (!Directory.Exists(Root2))
+                    Root = Path.Combine(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments), "HubSafe"), "Erinnerung");
+                    if (!Directory.Exists(Root))
                     {
-                        Directory.CreateDirectory(Root2);
+                        Directory.CreateDirectory(Root);
                     }
 
-                    string file = Path.Combine(Root2, user + ".json");
+                    string file = Path.Combine(Root, user + ".json");
 
                     //Data zu JSON-Format zuweisen
                     string json = JsonConvert.SerializeObject(data);
@@ -117,7 +117,7 @@ namespace WELVIMEX
                 }
 
                 // The list entry is added only once the file is written.
-                Main.SeitenManager.MainSeite?.ErinnerungHinzufügen(name, user.ToString());
+                Main.SeitenManager.MainSeite?.ErinnerungHinzufügen(name, user);
             }
             else
             {
