@@ -24,12 +24,12 @@ namespace WELVIMEX
         void Verarbeitung(string name)
         {
             var Root = Path.Combine(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments), "HubSafe"), "Erinnerung");
-            var file = Directory.GetFiles(Root, name + ".json");
-            foreach (var map in file)
+            var erinnerungDateien = Directory.GetFiles(Root, name + ".json");
+            foreach (var erinnerungDatei in erinnerungDateien)
             {
-                if (File.Exists(map))
+                if (File.Exists(erinnerungDatei))
                 {
-                    var json = JObject.Parse(File.ReadAllText(map));
+                    var json = JObject.Parse(File.ReadAllText(erinnerungDatei));
                     string? nameWert = json["Name"]?.ToString();
                     string? infoWert = json["Info"]?.ToString();
                     string? datumWert = json["Datum"]?.ToString();
@@ -96,7 +96,7 @@ namespace WELVIMEX
             bool monatbox = Monatbox.IsChecked == true;
             bool tagbox = Tagbox.IsChecked == true;
             string intervallDateum = "";
-            string bearbeit = (((Button)sender).Tag as string)?.ToString() ?? "kein Tag";
+            string id = ((Button)sender).Tag as string ?? "kein Tag";
             DateTime gültigesDatum;
 
             // Only the parse result is checked; the raw text, not the parsed date, is stored, so
@@ -138,7 +138,7 @@ namespace WELVIMEX
 
                     // The file name comes from the tag, not from the Name field, so renaming keeps
                     // the file.
-                    string file = Path.Combine(Root, bearbeit + ".json");
+                    string file = Path.Combine(Root, id + ".json");
 
                     //Data zu JSON-Format zuweisen
                     string json = JsonConvert.SerializeObject(data);

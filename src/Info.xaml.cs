@@ -25,12 +25,12 @@ namespace WELVIMEX
         private void Verarbeitung(string name)
         {
             var Root = Path.Combine(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments), "HubSafe"), "Erinnerung");
-            var file = Directory.GetFiles(Root, name + ".json");
-            foreach (var map in file)
+            var erinnerungDateien = Directory.GetFiles(Root, name + ".json");
+            foreach (var erinnerungDatei in erinnerungDateien)
             {
-                if (File.Exists(map))
+                if (File.Exists(erinnerungDatei))
                 {
-                    var json = JObject.Parse(File.ReadAllText(map));
+                    var json = JObject.Parse(File.ReadAllText(erinnerungDatei));
                     string? nameWert = json["Name"]?.ToString();
                     string? infoWert = json["Info"]?.ToString();
                     string? datumWert = json["Datum"]?.ToString();
@@ -55,10 +55,10 @@ namespace WELVIMEX
         private void Löschen_Click(object sender, RoutedEventArgs e)
         {
             // Datei-Name
-            string löschen = (((Button)sender).Tag as string)?.ToString() ?? "kein Tag";
+            string id = ((Button)sender).Tag as string ?? "kein Tag";
             // The ".Json" extension differs in case from where files are written; this relies on
             // the file system ignoring case.
-            string file = Path.Combine(Path.Combine(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments), "HubSafe"), "Erinnerung"), löschen + ".Json");
+            string file = Path.Combine(Path.Combine(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments), "HubSafe"), "Erinnerung"), id + ".Json");
 
             // Prüfen, ob die Datei existiert
             if (File.Exists(file))
@@ -79,8 +79,8 @@ namespace WELVIMEX
 
         private void Bearbeiten_Click(object sender, RoutedEventArgs e)
         {
-            string bearbeit = (((Button)sender).Tag as string)?.ToString() ?? "kein Tag";
-            Main.SeitenManager.MainSeite?.Bearbeiten(bearbeit);
+            string id = ((Button)sender).Tag as string ?? "kein Tag";
+            Main.SeitenManager.MainSeite?.Bearbeiten(id);
         }
 
         /// <summary>
@@ -89,13 +89,13 @@ namespace WELVIMEX
         /// </summary>
         private void Bestätigen_Click(object sender, RoutedEventArgs e)
         {
-            string bearbeit = (((Button)sender).Tag as string)?.ToString() ?? "kein Tag";
-            string file = Path.Combine(Path.Combine(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments), "HubSafe"), "Erinnerung"), bearbeit + ".Json");
+            string id = ((Button)sender).Tag as string ?? "kein Tag";
+            string file = Path.Combine(Path.Combine(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments), "HubSafe"), "Erinnerung"), id + ".Json");
             var data = JObject.Parse(File.ReadAllText(file));
             string datum = DatumBox.Text;
             string intervalldbox = IntavallDatumBox.Text;
             string intervallbox = IntervallBox.Text;
-            string[] checkIntervall = (intervalldbox.Split(' '));
+            string[] checkIntervall = intervalldbox.Split(' ');
             // An empty unit gives an empty third word, which matches no unit below.
             string intervall = checkIntervall[2];
 
