@@ -266,8 +266,6 @@ namespace WELVIMEX
                 string[] erinnerungDateien = Directory.GetFiles(erinnerungOrdner, "*.json");
                 foreach (string erinnerungDatei in erinnerungDateien)
                 {
-                    string Namen = Path.GetFileName(erinnerungDatei).Split('.')[0];
-
                     if (File.Exists(erinnerungDatei))
                     {
                         string jsonText = File.ReadAllText(erinnerungDatei);

@@ -82,8 +82,6 @@ namespace WELVIMEX
                 string[] userDateien = Directory.GetFiles(userOrdner, "*.json");
                 foreach (string userDatei in userDateien)
                 {
-                    string Namen = Path.GetFileName(userDatei).Split('.')[0];
-
                     if (File.Exists(userDatei))
                     {
                         string jsonText = File.ReadAllText(userDatei);
